@@ -129,7 +129,7 @@ namespace Zenvator.BalloonLogger.SignatureLib
             SHA1 sha1 = SHA1.Create();
             byte[] hash = sha1.ComputeHash(msg);
 
-            bool retval = rsa.VerifyHash(hash, "SHA1", signature.ToArray());
+            bool retval = rsa.VerifyHash(hash, CryptoConfig.MapNameToOID("SHA1"), signature.ToArray());
             if (retval)
             {
                 return SignatureState.Ok;
@@ -137,7 +137,7 @@ namespace Zenvator.BalloonLogger.SignatureLib
 
             foreach (RSACryptoServiceProvider orsa in oldrsa)
             {
-                if (orsa.VerifyHash(hash, "SHA1", signature.ToArray()))
+                if (orsa.VerifyHash(hash, CryptoConfig.MapNameToOID("SHA1"), signature.ToArray()))
                 {
                     return SignatureState.Old;
                 }
@@ -152,7 +152,8 @@ namespace Zenvator.BalloonLogger.SignatureLib
         {
             Ok,
             Old,
-            Invalid
+            Invalid,
+            NotVerifiable
         }
     }
 

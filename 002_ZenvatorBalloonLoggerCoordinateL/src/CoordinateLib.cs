@@ -123,6 +123,14 @@ namespace Zenvator.BalloonLogger.CoordinateLibNet
 
         public GridSystem GridSys { get; set; }
 
+        /// <summary>
+        /// UTM on WGS84: empty datum and grid parameters.
+        /// </summary>
+        public static CoordSystem GetUtmWgs84()
+        {
+            return new CoordSystem() { GridSys = GridSystem.UTM, GridSysParam = "", DatumParam = "", Name = "UTM WGS84" };
+        }
+
         public int GetGridSysNumber()
         {
             // The native library takes the enum's position as the grid system number, so the order

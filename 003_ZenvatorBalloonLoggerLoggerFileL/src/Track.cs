@@ -63,11 +63,11 @@ namespace Zenvator.BalloonLogger.LoggerFileLib
 		{
 			AnalyzeMessageList list = new AnalyzeMessageList();
 
-            if (this.signatureState == Verifier.SignatureState.Valid)
+            if (this.signatureState == Verifier.SignatureState.Ok)
             {
                 list.Add(new AnalyzeMessageItem("Signature ok", AnalyzeMessageType.Ok));
             }
-            else if (this.signatureState == Verifier.SignatureState.Revoked)
+            else if (this.signatureState == Verifier.SignatureState.Old)
             {
                 list.Add(new AnalyzeMessageItem("Signature revoked - Correctly signed, but with an old key!", AnalyzeMessageType.Warning));
             }

@@ -4,7 +4,7 @@ using System.Text;
 using Zenvator.BalloonLogger.SignatureLib;
 using Zenvator.BalloonLogger.CoordinateLibNet;
 using System.IO;
-using Zenvator.BalloonLogger.SignatureLib.Verifier;
+using static Zenvator.BalloonLogger.SignatureLib.Verifier;
 using System.Globalization;
 
 namespace Zenvator.BalloonLogger.LoggerFileLib.IGC

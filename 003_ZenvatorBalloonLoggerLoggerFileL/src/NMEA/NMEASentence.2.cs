@@ -2,7 +2,7 @@ using System;
 
 namespace Zenvator.BalloonLogger.LoggerFileLib.NMEA
 {
-  public abstract class NMEASentence
+  public abstract partial class NMEASentence
   {
     protected string sentence;
 
@@ -38,11 +38,5 @@ namespace Zenvator.BalloonLogger.LoggerFileLib.NMEA
 
       return csumHexString;
     }
-
-
-
-    public abstract void StoreField(int fieldnumber, string data); // implemented in subclasses
-    public abstract void Finish(); // implemented in subclasses
-    public abstract bool CheckSumCheck(string checkSum); // implemented in subclasses
-    }
+  }
 }

@@ -4,7 +4,7 @@ namespace Zenvator.BalloonLogger.LoggerFileLib.NMEA
 {
 	// Abstract class for NMEA sentences
 
-	public abstract class NMEASentence
+	public abstract partial class NMEASentence
 	{
 		/// <summary>
 		/// Maps a sentence identifier to an empty sentence object; any identifier not listed yields
