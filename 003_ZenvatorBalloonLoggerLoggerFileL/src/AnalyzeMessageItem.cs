@@ -80,8 +80,7 @@ namespace Zenvator.BalloonLogger.LoggerFileLib
 
 
     /// <summary>
-    /// Orders Ok &lt; Warning &lt; Error, then by text within one type. Unmatched type pairs return
-    /// 0 without mirroring, so the ordering is not symmetric.
+    /// Orders Ok &lt; Warning &lt; Error, then by text within one type.
     /// </summary>
     public int CompareTo(object obj)
     {
@@ -96,7 +95,7 @@ namespace Zenvator.BalloonLogger.LoggerFileLib
         {
           if (this.type == AnalyzeMessageType.Error) { return 1; }
           else if (this.type == AnalyzeMessageType.Warning && other.type == AnalyzeMessageType.Ok) { return 1; }
-          else { return 0; }
+          else { return -1; }
         }
       }
       else

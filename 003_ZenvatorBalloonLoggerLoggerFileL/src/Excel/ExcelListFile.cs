@@ -107,6 +107,10 @@ namespace Zenvator.BalloonLogger.LoggerFileLib.Excel
 		// This method is called for each track to add the track to the Excel file
 		public void AddTrack(Track track)
 		{
+			// Calculate Ground Speed first: it loads UTM into the native library's one global
+			// setting, which the transform below replaces.
+			track.CalculateGroundSpeed();
+
 			// One transform per track, built from the same coordinate system the headers were
 			// written with.
 			CoordTransform cTrans = new CoordTransform(analyzeSettings.CoordSystem);
@@ -190,9 +194,6 @@ namespace Zenvator.BalloonLogger.LoggerFileLib.Excel
 				sheetMarks.Cells[iMarks, 9].Value = evmark.PID;
 				iMarks++;
 			}
-
-			// Calculate Ground Speed
-			track.CalculateGroundSpeed();
 
 			// Export flight events
 			string s5;

@@ -20,11 +20,9 @@ namespace Zenvator.BalloonLogger.LoggerFileLib.Ozi
         public TrackPoint(double latitude, double longitude, int altitude, DateTime time, bool dobreak)
         {
             this.latitude = latitude;
-            // This test runs before longitude is assigned, so it only sees the default 0 and fires
-            // whenever the latitude passed in is 0.
+            this.longitude = longitude;
             if (this.latitude == 0d && this.longitude == 0d)
                 this.latitude = 1e-09;
-            this.longitude = longitude;
             this.altitude = altitude;
             this.time = new OziDateTime(time);
             this.dobreak = dobreak;
