@@ -15,9 +15,9 @@ namespace GemBox.Spreadsheet
     /// </summary>
     public static class SpreadsheetInfo
     {
-        public const string FreeLimitedKey = "FREE-LIMITED-KEY";
-        public const int FreeMaxWorksheets = 5;
-        public const int FreeMaxRows = 150;
+        private const string FreeLimitedKey = "FREE-LIMITED-KEY";
+        internal const int FreeMaxWorksheets = 5;
+        internal const int FreeMaxRows = 150;
 
         private static string licenseKey;
 
