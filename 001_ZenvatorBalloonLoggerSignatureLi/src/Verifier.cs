@@ -108,7 +108,7 @@ namespace Zenvator.BalloonLogger.SignatureLib
                             for (int i = 1; i < line.Length; i += 2)
                             {
                                 byte b;
-                                if (!Byte.TryParse(line.Substring(i, 2), System.Globalization.NumberStyles.HexNumber, null, out b))
+                                if (i + 2 > line.Length || !Byte.TryParse(line.Substring(i, 2), System.Globalization.NumberStyles.HexNumber, null, out b))
                                 {
                                     throw new VerifierException("Parsing signature failed!");
                                 }
