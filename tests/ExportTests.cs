@@ -30,7 +30,7 @@ namespace Zenvator.BalloonLogger.Tests
             XElement wpt = root.Element(gpx + "wpt");
             Assert.Equal("47.20575", wpt.Attribute("lat").Value);
             Assert.Equal("8.5", wpt.Attribute("lon").Value);
-            Assert.Equal("480", wpt.Element(gpx + "ele").Value);
+            Assert.Equal("500", wpt.Element(gpx + "ele").Value);
             Assert.Equal("Mark 1", wpt.Element(gpx + "name").Value);
             Assert.Equal("1998-07-15T12:00:00Z", wpt.Element(gpx + "time").Value);
 
@@ -39,7 +39,7 @@ namespace Zenvator.BalloonLogger.Tests
             XElement south = segments[0].Elements().Last();
             Assert.Equal(-33.833333, double.Parse(south.Attribute("lat").Value, CultureInfo.InvariantCulture), 6);
             Assert.Equal("-70.25", south.Attribute("lon").Value);
-            Assert.Equal("580", south.Element(gpx + "ele").Value);
+            Assert.Equal("600", south.Element(gpx + "ele").Value);
             Assert.Equal("1998-07-15T12:00:05Z", south.Element(gpx + "time").Value);
             Assert.Equal("none", segments[1].Elements().Single().Element(gpx + "fix").Value);
         }
@@ -53,7 +53,7 @@ namespace Zenvator.BalloonLogger.Tests
             string[] lines = File.ReadAllLines(path);
             Assert.Equal("4", lines[5]);
             string[] first = lines[6].Split(',');
-            Assert.Equal(new[] { "47.20575", "8.5", "1", "1575" }, first.Take(4).ToArray());
+            Assert.Equal(new[] { "47.20575", "8.5", "1", "1640" }, first.Take(4).ToArray());
             Assert.Equal(35991.541667, double.Parse(first[4], CultureInfo.InvariantCulture), 6);
             Assert.Equal(new[] { "1", "0", "1", "1" }, lines.Skip(6).Select(l => l.Split(',')[2]).ToArray());
             // A point on the equator keeps its latitude of 0.
@@ -69,9 +69,9 @@ namespace Zenvator.BalloonLogger.Tests
             string[] lines = File.ReadAllLines(path);
             Assert.Equal(6, lines.Length);
             Assert.StartsWith("1,Mark 1,47.20575,8.5,35991.5416", lines[4]);
-            Assert.Equal("1575", lines[4].Split(',')[14]);
+            Assert.Equal("1640", lines[4].Split(',')[14]);
             Assert.StartsWith("2,DeclPos 2,", lines[5]);
-            Assert.Equal("1903", lines[5].Split(',')[14]);
+            Assert.Equal("1969", lines[5].Split(',')[14]);
 
             WptFile wpt = new WptFile();
             wpt.Load(path, TestTracks.UtmSettings());
@@ -79,11 +79,16 @@ namespace Zenvator.BalloonLogger.Tests
             Waypoint mark = wpt.Waypoints[0];
             Assert.Equal(47.20575, mark.Latitude, 6);
             Assert.Equal(8.5, mark.Longitude, 6);
-            Assert.Equal(1575, mark.AltitudeFeet);
+            Assert.Equal(1640, mark.AltitudeFeet);
             Assert.Equal("32T 462133", mark.Coord1);
             Assert.Equal("5228150", mark.Coord2);
             Assert.Equal(-70.25, wpt.Waypoints[1].Longitude, 6);
             Assert.Equal("19H 384337", wpt.Waypoints[1].Coord1);
+
+            // A declaration before the first fix has no position and gives no waypoint.
+            IgcTrack early = TestTracks.Read(TestTracks.Short.Replace("HFIER25\r\n", "HFIER25\r\nE115959XX1011234/5678,1500\r\n"), TestTracks.UtmSettings());
+            Assert.Null(early.Declarations[0].DeclPosition);
+            Assert.Equal(new[] { "Mark 1", "DeclPos 2" }, new EventMarkWptFileCreator(early).Create().Waypoints.Select(w => w.Name).ToArray());
         }
 
         [Fact]
@@ -96,9 +101,9 @@ namespace Zenvator.BalloonLogger.Tests
             Assert.Equal(new[]
             {
                 "Datum,WGS 84",
-                "TP,UTM,32T,462133,5228150,07/15/1998,12:00:00.000,1,480,1,,,,1.2",
-                "TP,UTM,19H,384337,6255621,07/15/1998,12:00:05.000,0,580,1,,,,-0.5",
-                "TP,UTM,32N,444547,0,07/15/1998,12:00:15.000,1,490,2,,,,0",
+                "TP,UTM,32T,462133,5228150,07/15/1998,12:00:00.000,1,500,1,,,,1.2",
+                "TP,UTM,19H,384337,6255621,07/15/1998,12:00:05.000,0,600,1,,,,-0.5",
+                "TP,UTM,32N,444547,0,07/15/1998,12:00:15.000,1,510,2,,,,0",
             }, lines);
 
             AnalyzeSettings latLong = TestTracks.UtmSettings();

@@ -27,8 +27,9 @@ namespace Zenvator.BalloonLogger.Tests
             Assert.Equal(new DateTime(1998, 7, 15, 12, 0, 5), south.UTCTime);
             Assert.Equal(-33.833333, south.Latitude, 6);
             Assert.Equal(-70.25, south.Longitude, 6);
-            Assert.Equal(600, south.AltitudeGPSMeter);
-            Assert.Equal(580, south.AltitudeQNEMeter);
+            // Pressure altitude comes before the GNSS altitude in a B record.
+            Assert.Equal(580, south.AltitudeGPSMeter);
+            Assert.Equal(600, south.AltitudeQNEMeter);
             Assert.Equal(-0.5, ((PositionVario)south).VarioMeterSecond);
             Assert.Equal("19H 384337", south.Coord1);
             Assert.False(track.Points[2].Valid);

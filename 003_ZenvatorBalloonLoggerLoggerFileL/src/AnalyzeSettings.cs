@@ -25,7 +25,7 @@ namespace Zenvator.BalloonLogger.LoggerFileLib
       this.qnh = 1013.25;
       // The offset comes from the machine's current local zone, including any daylight saving, in
       // whole seconds.
-      this.utcOffset = (int)(DateTime.Now - DateTime.UtcNow).TotalSeconds;
+      this.utcOffset = (int)Math.Round((DateTime.Now - DateTime.UtcNow).TotalSeconds);
       instrError = new InstrumentError();
       coordSystem = new CoordinateLibNet.CoordSystem();
       altitudeMode = new AltitudeMode();

@@ -37,6 +37,8 @@ namespace Zenvator.BalloonLogger.LoggerFileLib
 
             foreach (var decl in track.Declarations)
             {
+                // A declaration with no position read before it gives no waypoint.
+                if (decl.DeclPosition == null) continue;
                 var name = "DeclPos " + decl.GoalNo;
                 // The declared position is used, taking its own altitude and time.
                 var alt = (int)Math.Round(decl.DeclPosition.GetAltitude(feet, track.AnalyzeSettings.QNH, track.GetInstrumentError()));

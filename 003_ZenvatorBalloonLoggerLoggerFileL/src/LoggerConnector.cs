@@ -51,9 +51,8 @@ namespace Zenvator.BalloonLogger.LoggerFileLib
 			LoggerConnector.instance.Close();                               // close existing connection
 			LoggerConnector.instance.port.PortName = portName;
 			instance.comPort = portName;
-			LoggerConnector.instance.Open();
-
 			LoggerConnector.instance.parser = parser;
+			LoggerConnector.instance.Open();
 			return instance;
 		}
 

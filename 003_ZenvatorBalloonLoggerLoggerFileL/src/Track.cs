@@ -234,14 +234,14 @@ namespace Zenvator.BalloonLogger.LoggerFileLib
                         double foldNorthing2 = tr.Northing - tr2.Northing;
                         double foldEasting2 = tr.Easting - tr2.Easting;
                         double fspeed2 = Math.Sqrt(foldNorthing2 * foldNorthing2 + foldEasting2 * foldEasting2);
-                        // Two points with the same time give 0/0 = NaN (reused as the previous
-                        // speed) or a value divided by 0 = infinity, which is kept.
+                        // Two points with the same time give 0/0 = NaN or a value divided by 0 =
+                        // infinity; both reuse the previous speed.
                         double deltatimes2 = (pos.UTCTime - dt2).TotalSeconds;
 
                         // Metres per second times 3.6 gives km/h, e.g. 50 m in 10 s is 5 m/s,
                         // which is 18 km/h.
                         gs = (fspeed2 / deltatimes2) * 3.6; // km/h
-                        if (double.IsNaN(gs))
+                        if (double.IsNaN(gs) || double.IsInfinity(gs))
                         {
                             gs = oldvalue2;
                         }

@@ -57,7 +57,9 @@ namespace Zenvator.BalloonLogger.LoggerFileLib.IGC
 
             this.extensionsBRecord = new Dictionary<string, ExtensionField>();
             // Reset here so a second Read on the same instance does not keep the previous file's
-            // DGPS state.
+            // extension fields, point ids or DGPS state.
+            fieldHDO = fieldSIU = fieldLAD = fieldLOD = fieldVAR = null;
+            currentPID = 0;
             currentDGPS = -2;
 
             if (!File.Exists(filename))
@@ -312,8 +314,8 @@ namespace Zenvator.BalloonLogger.LoggerFileLib.IGC
                 if (line.Substring(23, 1) == "W") lon = lon * -1;
 
                 bool valid = line.Substring(24, 1) == "A";
-                double altGps = double.Parse(line.Substring(25, 5), NumberFormatInfo.InvariantInfo);
-                double altBaro = double.Parse(line.Substring(30, 5), NumberFormatInfo.InvariantInfo);
+                double altBaro = double.Parse(line.Substring(25, 5), NumberFormatInfo.InvariantInfo);
+                double altGps = double.Parse(line.Substring(30, 5), NumberFormatInfo.InvariantInfo);
 
                 // hdo is parsed but not stored; a bad value still makes the line throw.
                 int hdo = int.Parse(line.Substring(fieldHDO.StartZeroBased, fieldHDO.Length));
@@ -406,8 +408,8 @@ namespace Zenvator.BalloonLogger.LoggerFileLib.IGC
                 if (line.Substring(28, 1) == "W") lon = lon * -1;
 
                 bool valid = line.Substring(29, 1) == "A";
-                double altGps = double.Parse(line.Substring(30, 5), NumberFormatInfo.InvariantInfo);
-                double altBaro = double.Parse(line.Substring(35, 5), NumberFormatInfo.InvariantInfo);
+                double altBaro = double.Parse(line.Substring(30, 5), NumberFormatInfo.InvariantInfo);
+                double altGps = double.Parse(line.Substring(35, 5), NumberFormatInfo.InvariantInfo);
 
                 int hdo = int.Parse(line.Substring(fieldHDO.StartZeroBased + 5, fieldHDO.Length));
                 int siu = int.Parse(line.Substring(fieldSIU.StartZeroBased + 5, fieldSIU.Length));

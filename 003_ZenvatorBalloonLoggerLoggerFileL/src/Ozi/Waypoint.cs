@@ -32,11 +32,10 @@ namespace Zenvator.BalloonLogger.LoggerFileLib.Ozi
 
         public Waypoint(string line)
         {
-            // Fields are read by position. There must be at least 10 fields, but altitude is read
-            // from index 14, so a 10 to 14 field line throws IndexOutOfRange.
+            // Fields are read by position, up to the altitude at index 14.
             string[] fields = line.Split(',');
 
-            if (fields.Length < 10)
+            if (fields.Length < 15)
             {
                 throw new Exception("Unknown waypoint, invalid number of elements");
             }

@@ -71,8 +71,9 @@ namespace Zenvator.BalloonLogger.LoggerFileLib.Ozi
      
         while (!sr.EndOfStream)
         {
-          // Every remaining line, including blank ones, is parsed as a waypoint.
+          // Every remaining line but blank ones is parsed as a waypoint.
           str = sr.ReadLine();
+          if (str.Trim().Length == 0) continue;
           Waypoint wp = new Waypoint(str);
           wp.Convert(transform);
           waypoints.Add(wp);

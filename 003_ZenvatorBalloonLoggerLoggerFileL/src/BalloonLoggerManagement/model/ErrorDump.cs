@@ -42,14 +42,20 @@ namespace BalloonLoggerManagement.model
 			// includes only the date.
 			TextWriter tw = new StreamWriter(Path.Combine(folder, GetFileName(loggerId)));
 
-			int iStart = 0;
-			while (iStart >= 0)
+			try
 			{
-				byte[] sentence;
-				iStart = parseDump(iStart, dump, out sentence);
-				if (sentence != null) tw.WriteLine(formatLine(sentence));
+				int iStart = 0;
+				while (iStart >= 0)
+				{
+					byte[] sentence;
+					iStart = parseDump(iStart, dump, out sentence);
+					if (sentence != null) tw.WriteLine(formatLine(sentence));
+				}
 			}
-			tw.Close();
+			finally
+			{
+				tw.Close();
+			}
 		}
 
 
@@ -75,8 +81,8 @@ namespace BalloonLoggerManagement.model
 		/// <returns>index of next message, -1 if no more message</returns>
 		private int parseDump(int start, byte[] dump, out byte[] sentence)
 		{
-			// no more message or empty cell?
-			if (start >= dump.Length - 1 ||
+			// no more full message or empty cell?
+			if (start > dump.Length - 4 ||
 					(dump[start] == 0xFF && dump[start + 1] == 0xFF))
 			{
 				sentence = null;
