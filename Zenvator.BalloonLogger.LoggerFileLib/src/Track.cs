@@ -191,10 +191,10 @@ namespace Zenvator.BalloonLogger.LoggerFileLib
             // Speed is always computed in UTM/WGS84 metres, whatever coordinate system is used for
             // display.
             CoordTransform cTrans = new CoordTransform(CoordSystem.GetUtmWgs84());
-            bool trackpointexists2 = false;
-            ResultNumeric tr2 = new ResultNumeric(0, 0, "");
-            DateTime dt2 = DateTime.Now;
-            double oldvalue2 = 0;
+            bool previousValid = false;
+            ResultNumeric previousUtm = new ResultNumeric(0, 0, "");
+            DateTime previousTime = DateTime.Now;
+            double previousSpeed = 0;
 
             // The flag makes this run once; points loaded after the first call would never get a
             // speed.
@@ -210,55 +210,55 @@ namespace Zenvator.BalloonLogger.LoggerFileLib
                 double gs = 0;
 
                 // Get actual values
-                ResultNumeric tr = new ResultNumeric(0, 0, "");
+                ResultNumeric utm = new ResultNumeric(0, 0, "");
 
                 Position pos = this.points[pKey];
 
                 if (pos.Valid == true)
                 {
-                    tr = cTrans.Convert_Numeric(pos.Latitude, pos.Longitude, (int)pos.Altitude, 1);
+                    utm = cTrans.Convert_Numeric(pos.Latitude, pos.Longitude, (int)pos.Altitude, 1);
                 }
 
                 // Calculate values
-                if (trackpointexists2 == true && pos.Valid == true)
+                if (previousValid == true && pos.Valid == true)
                 {
                     // Across a UTM zone change the eastings cannot be compared, so the previous
                     // speed is reused.
-                    if (tr.Zone != tr2.Zone)
+                    if (utm.Zone != previousUtm.Zone)
                     {
                         // Zones don't match anymore. Just take last value here...
-                        gs = oldvalue2;
+                        gs = previousSpeed;
                     }
                     else
                     {
-                        double foldNorthing2 = tr.Northing - tr2.Northing;
-                        double foldEasting2 = tr.Easting - tr2.Easting;
-                        double fspeed2 = Math.Sqrt(foldNorthing2 * foldNorthing2 + foldEasting2 * foldEasting2);
+                        double deltaNorthing = utm.Northing - previousUtm.Northing;
+                        double deltaEasting = utm.Easting - previousUtm.Easting;
+                        double distance = Math.Sqrt(deltaNorthing * deltaNorthing + deltaEasting * deltaEasting);
                         // Two points with the same time give 0/0 = NaN or a value divided by 0 =
                         // infinity; both reuse the previous speed.
-                        double deltatimes2 = (pos.UTCTime - dt2).TotalSeconds;
+                        double deltaSeconds = (pos.UTCTime - previousTime).TotalSeconds;
 
                         // Metres per second times 3.6 gives km/h, e.g. 50 m in 10 s is 5 m/s,
                         // which is 18 km/h.
-                        gs = (fspeed2 / deltatimes2) * 3.6; // km/h
+                        gs = (distance / deltaSeconds) * 3.6; // km/h
                         if (double.IsNaN(gs) || double.IsInfinity(gs))
                         {
-                            gs = oldvalue2;
+                            gs = previousSpeed;
                         }
                     }
                 }
                 // The first point, invalid points and the point right after an invalid one all get
                 // 0.
                 pos.GroundSpeed_kmh = gs;
-                dt2 = pos.UTCTime;
-                trackpointexists2 = pos.Valid;
-                tr2 = tr;
-                oldvalue2 = gs;
+                previousTime = pos.UTCTime;
+                previousValid = pos.Valid;
+                previousUtm = utm;
+                previousSpeed = gs;
             }
 
             // Smoothen ground speed with running average
-            Queue<double> fqueue = new Queue<double>();
-            Queue<int> equeue = new Queue<int>();
+            Queue<double> speedQueue = new Queue<double>();
+            Queue<int> keyQueue = new Queue<int>();
 
             // Five-point centred average: once five speeds are queued, the middle point (two back)
             // gets their mean, e.g. 10,12,14,16,18 gives 14 at the third point. The first two and
@@ -267,19 +267,19 @@ namespace Zenvator.BalloonLogger.LoggerFileLib
             foreach (int pKey in this.points.Keys)
             {
                 Position pos = this.points[pKey];
-                fqueue.Enqueue(pos.GroundSpeed_kmh);
+                speedQueue.Enqueue(pos.GroundSpeed_kmh);
                 if (j >= 2)
                 {
-                    equeue.Enqueue(pKey);
+                    keyQueue.Enqueue(pKey);
                 }
                 if (j >= 4)
                 {
-                    int nuu = equeue.Dequeue();
+                    int middleKey = keyQueue.Dequeue();
                     // The average is taken before the oldest value is removed, so it spans all
                     // five values.
-                    double avgtchvu = fqueue.Average();
-                    fqueue.Dequeue();
-                    this.points[nuu].GroundSpeed_kmh = avgtchvu;
+                    double averageSpeed = speedQueue.Average();
+                    speedQueue.Dequeue();
+                    this.points[middleKey].GroundSpeed_kmh = averageSpeed;
                 }
                 j++;
             }
