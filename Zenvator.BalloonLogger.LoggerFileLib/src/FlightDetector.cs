@@ -115,8 +115,8 @@ namespace Zenvator.BalloonLogger.LoggerFileLib
         if (t.Points[k] is PositionVario == false) throw new ArgumentException("Takeoff detection needs logger track with vario");
 
         PositionVario p = (PositionVario)t.Points[k];
-        pos.Add((PositionVario)t.Points[k]);
-        PositionVario[] p2 = pos.ToArray();
+        pos.Add(p);
+        PositionVario[] window = pos.ToArray();
 
 
         bool takeoffDetected = false;
@@ -127,14 +127,14 @@ namespace Zenvator.BalloonLogger.LoggerFileLib
         PositionVario landingPos = null;
 
         // detect take off
-        if (p2.Length >= 5)
+        if (window.Length >= 5)
         {
           bool goodSpeed = true, goodVario = true;
-          for (int i = p2.Length - 5; i < p2.Length; i++)
+          for (int i = window.Length - 5; i < window.Length; i++)
           {
-            if (Double.IsNaN(p2[i].GroundSpeed_kmh)) goodSpeed = false;
-            if (p2[i].GroundSpeed_kmh < config.TakeOffSpeed_kmh) goodSpeed = false;
-            if (p2[i].VarioMeterSecond < config.TakeOffVario_ms) goodVario = false;
+            if (Double.IsNaN(window[i].GroundSpeed_kmh)) goodSpeed = false;
+            if (window[i].GroundSpeed_kmh < config.TakeOffSpeed_kmh) goodSpeed = false;
+            if (window[i].VarioMeterSecond < config.TakeOffVario_ms) goodVario = false;
           }
 
           // Takeoff needs either 5 consecutive points at or above the speed or 5 at or above the
@@ -143,19 +143,19 @@ namespace Zenvator.BalloonLogger.LoggerFileLib
 
 
           // select point for post TKOF tagging
-          takeoffPos = p2[p2.Length - 5];
+          takeoffPos = window[window.Length - 5];
 
           // find peak in last 60 secs
-          double peak = p2[p2.Length - 1].Altitude;
-          int alt_start = p2.Length - 60;
+          double peak = window[window.Length - 1].Altitude;
+          int alt_start = window.Length - 60;
           if (alt_start < 0) alt_start = 0;
           // A climb of more than TakeOffAlt_m (30 m) from any earlier point within the last 60 to
           // the newest point also counts as takeoff, dated at that earlier point.
-          for (int i = p2.Length - 2; i >= alt_start; i--)
+          for (int i = window.Length - 2; i >= alt_start; i--)
           {
-            if (peak - p2[i].Altitude > config.TakeOffAlt_m)
+            if (peak - window[i].Altitude > config.TakeOffAlt_m)
             {
-              takeoffPos = p2[i];
+              takeoffPos = window[i];
               takeoffDetected = true;
               break;
             }
@@ -164,20 +164,20 @@ namespace Zenvator.BalloonLogger.LoggerFileLib
         }
 
         // detect if landing could happen
-        if (p2.Length >= 30)
+        if (window.Length >= 30)
         {
-          double minAlt = p2[p2.Length - 1].Altitude;
-          double maxAlt = p2[p2.Length - 1].Altitude;
-          for (int i = p2.Length - 30; i < p2.Length; i++)
+          double minAlt = window[window.Length - 1].Altitude;
+          double maxAlt = window[window.Length - 1].Altitude;
+          for (int i = window.Length - 30; i < window.Length; i++)
           {
-            if (p2[i].Altitude < minAlt) minAlt = p2[i].Altitude;
-            if (p2[i].Altitude > maxAlt) maxAlt = p2[i].Altitude;
+            if (window[i].Altitude < minAlt) minAlt = window[i].Altitude;
+            if (window[i].Altitude > maxAlt) maxAlt = window[i].Altitude;
           }
 
           if ((maxAlt - minAlt) < config.LandingAlt_m)
           {
             // could land
-            landingPos = p2[p2.Length - 30];
+            landingPos = window[window.Length - 30];
           }
           else
           { // still on winch, amberback
@@ -187,15 +187,15 @@ namespace Zenvator.BalloonLogger.LoggerFileLib
         }
 
         // final detect landing
-        if (p2.Length >= 60)
+        if (window.Length >= 60)
         {
           bool goodSpeed = true, goodVario = true;
           // Landing is confirmed only if all 60 points are below both the speed and the vario
           // limits.
-          for (int k1 = p2.Length - 60; k1 < p2.Length; k1++)
+          for (int k1 = window.Length - 60; k1 < window.Length; k1++)
           {
-            if (p2[k1].GroundSpeed_kmh >= config.LandingSpeed_kmh) goodSpeed = false;
-            if (p2[k1].VarioMeterSecond >= config.LandingVario_ms) goodVario = false;
+            if (window[k1].GroundSpeed_kmh >= config.LandingSpeed_kmh) goodSpeed = false;
+            if (window[k1].VarioMeterSecond >= config.LandingVario_ms) goodVario = false;
           }
 
           if (!goodSpeed || !goodVario)
@@ -204,7 +204,7 @@ namespace Zenvator.BalloonLogger.LoggerFileLib
           }
           else
           {
-            if (landingPos == null) landingPos = p2[p2.Length - 60];
+            if (landingPos == null) landingPos = window[window.Length - 60];
           }
 
           // Trims the window once it reaches 60, so it stays at 60 points from then on.
@@ -216,7 +216,7 @@ namespace Zenvator.BalloonLogger.LoggerFileLib
         if (flightMode == true && landingDetected == true)
         {
           flightMode = false;
-          FlightEvent takeoffEvent = new FlightEvent(FlightEvent.FlightEventCode.Landing, landingPos);
+          FlightEvent landingEvent = new FlightEvent(FlightEvent.FlightEventCode.Landing, landingPos);
 
           // landing: check time difference with previos event
           if (flightEvent.Count > 0)
@@ -227,12 +227,12 @@ namespace Zenvator.BalloonLogger.LoggerFileLib
             if (diff.TotalSeconds < config.TagShortFlightInterval_s)
             {
               flightEvent.Last<FlightEvent>().PosibleFalseEvent = true;
-              takeoffEvent.PosibleFalseEvent = true;
+              landingEvent.PosibleFalseEvent = true;
             }
           }
 
 
-          flightEvent.Add(takeoffEvent);
+          flightEvent.Add(landingEvent);
         }
         else if (flightMode == false && takeoffDetected == true && landingDetected == false)
         {
