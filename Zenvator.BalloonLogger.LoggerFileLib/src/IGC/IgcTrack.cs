@@ -24,10 +24,10 @@ namespace Zenvator.BalloonLogger.LoggerFileLib.IGC
         protected DateTime currentDate;
         protected Dictionary<string, ExtensionField> extensionsBRecord;
         /// <summary>
-        /// -2 means no D record seen yet; parseDGPS sets -1 for a non-type-2 record or the station
-        /// id for type 2. Each position takes the value current when it is read.
+        /// DGPS_UNKNOWN means no D record seen yet; parseDGPS sets DGPS_OFF for a non-type-2 record
+        /// or the station id for type 2. Each position takes the value current when it is read.
         /// </summary>
-        protected int currentDGPS = -2;
+        protected int currentDGPS = Position.DGPS_UNKNOWN;
 
         protected ExtensionField fieldHDO;
         protected ExtensionField fieldSIU;
@@ -60,7 +60,7 @@ namespace Zenvator.BalloonLogger.LoggerFileLib.IGC
             // extension fields, point ids or DGPS state.
             fieldHDO = fieldSIU = fieldLAD = fieldLOD = fieldVAR = null;
             currentPID = 0;
-            currentDGPS = -2;
+            currentDGPS = Position.DGPS_UNKNOWN;
 
             if (!File.Exists(filename))
             {
@@ -361,7 +361,7 @@ namespace Zenvator.BalloonLogger.LoggerFileLib.IGC
             }
             else
             {
-                currentDGPS = -1;
+                currentDGPS = Position.DGPS_OFF;
             }
         }
 
@@ -414,19 +414,19 @@ namespace Zenvator.BalloonLogger.LoggerFileLib.IGC
                 int hdo = int.Parse(line.Substring(fieldHDO.StartZeroBased + 5, fieldHDO.Length));
                 int siu = int.Parse(line.Substring(fieldSIU.StartZeroBased + 5, fieldSIU.Length));
 
-                Position var = null;
+                Position markPosition = null;
                 if (this.fieldVAR != null)
                 {
-                    Double vario = (Double)double.Parse(line.Substring(fieldVAR.StartZeroBased + 5, fieldVAR.Length), NumberFormatInfo.InvariantInfo) / 10;
-                    var = new PositionVario(datetime, lat, lon, altBaro, altGps, valid, siu, currentDGPS, vario);
+                    double vario = double.Parse(line.Substring(fieldVAR.StartZeroBased + 5, fieldVAR.Length), NumberFormatInfo.InvariantInfo) / 10;
+                    markPosition = new PositionVario(datetime, lat, lon, altBaro, altGps, valid, siu, currentDGPS, vario);
                 }
                 else
                 {
-                    var = new Position(datetime, lat, lon, altBaro, altGps, valid, siu, currentDGPS);
+                    markPosition = new Position(datetime, lat, lon, altBaro, altGps, valid, siu, currentDGPS);
                 }
 
                 // The mark is tied to currentPID, the id the next B record will get.
-                marks.Add(new EventMark(currentPID, num, var));
+                marks.Add(new EventMark(currentPID, num, markPosition));
             }
 
             if (line.Substring(7, 3) == "XX1")
@@ -442,10 +442,10 @@ namespace Zenvator.BalloonLogger.LoggerFileLib.IGC
 
                 // The text after column 12 is split at the first comma at or after that column,
                 // giving two parts. A line with no comma gives -1 and Substring throws.
-                int lastComma = line.IndexOf(",", 12);
+                int comma = line.IndexOf(",", 12);
 
-                string lineA = line.Substring(12, lastComma - 12);
-                string lineB = line.Substring(lastComma + 1);
+                string lineA = line.Substring(12, comma - 12);
+                string lineB = line.Substring(comma + 1);
 
                 Position position = null;
                 // The declaration uses the position read just before it if one was loaded;
