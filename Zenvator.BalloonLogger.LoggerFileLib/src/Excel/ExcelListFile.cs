@@ -142,39 +142,39 @@ namespace Zenvator.BalloonLogger.LoggerFileLib.Excel
 			}
 
 			// Export the declarations
-			string s0; 
-			string s1;
-			foreach (EventDeclaration EventDeclaration in track.Declarations)
+			string declCoord1; 
+			string declCoord2;
+			foreach (EventDeclaration declaration in track.Declarations)
 			{
 				sheetDeclarations.Cells[iDeclarations, 0].Value = track.PilotID;
 				sheetDeclarations.Cells[iDeclarations, 1].Value = track.LoggerID;
-				sheetDeclarations.Cells[iDeclarations, 2].Value = EventDeclaration.GoalNo;
-				sheetDeclarations.Cells[iDeclarations, 3].Value = EventDeclaration.GetLocalTime(analyzeSettings.UTCOffset);
+				sheetDeclarations.Cells[iDeclarations, 2].Value = declaration.GoalNo;
+				sheetDeclarations.Cells[iDeclarations, 3].Value = declaration.GetLocalTime(analyzeSettings.UTCOffset);
 				sheetDeclarations.Cells[iDeclarations, 3].Style.NumberFormat = System.Globalization.DateTimeFormatInfo.CurrentInfo.ShortDatePattern + " " + System.Globalization.DateTimeFormatInfo.CurrentInfo.LongTimePattern;
-				sheetDeclarations.Cells[iDeclarations, 4].Value = EventDeclaration.DeclaredGoal;
-				sheetDeclarations.Cells[iDeclarations, 5].Value = EventDeclaration.DeclaredAltitude;
+				sheetDeclarations.Cells[iDeclarations, 4].Value = declaration.DeclaredGoal;
+				sheetDeclarations.Cells[iDeclarations, 5].Value = declaration.DeclaredAltitude;
 				// A PID of zero is left blank rather than written as 0.
-				if (EventDeclaration.PID != 0)
+				if (declaration.PID != 0)
 				{
-					sheetDeclarations.Cells[iDeclarations, 6].Value = EventDeclaration.PID;
+					sheetDeclarations.Cells[iDeclarations, 6].Value = declaration.PID;
 				}
 				// Declarations without a position leave columns 7 to 9 empty.
-				if (EventDeclaration.DeclPosition != null)
+				if (declaration.DeclPosition != null)
 				{
-					EventDeclaration.DeclPosition.ConvertCoordinate(cTrans, out s0, out s1);
-					sheetDeclarations.Cells[iDeclarations, 7].Value = s0;
-					sheetDeclarations.Cells[iDeclarations, 8].Value = s1;
+					declaration.DeclPosition.ConvertCoordinate(cTrans, out declCoord1, out declCoord2);
+					sheetDeclarations.Cells[iDeclarations, 7].Value = declCoord1;
+					sheetDeclarations.Cells[iDeclarations, 8].Value = declCoord2;
 					// Altitude is corrected with QNH and the instrument error configured for this
 					// logger ID, which can differ from the error stored on the device.
-					sheetDeclarations.Cells[iDeclarations, 9].Value = EventDeclaration.DeclPosition.GetAltitude(analyzeSettings.AltitudeMode, analyzeSettings.QNH, analyzeSettings.InstrError.GetInstrumentError(track.LoggerID));
+					sheetDeclarations.Cells[iDeclarations, 9].Value = declaration.DeclPosition.GetAltitude(analyzeSettings.AltitudeMode, analyzeSettings.QNH, analyzeSettings.InstrError.GetInstrumentError(track.LoggerID));
 					sheetDeclarations.Cells[iDeclarations, 9].Style.NumberFormat = "0.0";
 				}
 				iDeclarations++;
 			}
 
 			// Export the marks
-			string s3; 
-			string s4;
+			string markCoord1; 
+			string markCoord2;
 			foreach (EventMark evmark in track.Marks)
 			{
 				sheetMarks.Cells[iMarks, 0].Value = track.PilotID;
@@ -186,9 +186,9 @@ namespace Zenvator.BalloonLogger.LoggerFileLib.Excel
 				sheetMarks.Cells[iMarks, 4].Style.NumberFormat = "0.00000";
 				sheetMarks.Cells[iMarks, 5].Value = evmark.Position.Longitude;
 				sheetMarks.Cells[iMarks, 5].Style.NumberFormat = "0.00000";
-				evmark.Position.ConvertCoordinate(cTrans, out s3, out s4);
-				sheetMarks.Cells[iMarks, 6].Value = s3;
-				sheetMarks.Cells[iMarks, 7].Value = s4;
+				evmark.Position.ConvertCoordinate(cTrans, out markCoord1, out markCoord2);
+				sheetMarks.Cells[iMarks, 6].Value = markCoord1;
+				sheetMarks.Cells[iMarks, 7].Value = markCoord2;
 				sheetMarks.Cells[iMarks, 8].Value = evmark.Position.GetAltitude(analyzeSettings.AltitudeMode, analyzeSettings.QNH, analyzeSettings.InstrError.GetInstrumentError(track.LoggerID));
 				sheetMarks.Cells[iMarks, 8].Style.NumberFormat = "0.0";
 				sheetMarks.Cells[iMarks, 9].Value = evmark.PID;
@@ -196,8 +196,8 @@ namespace Zenvator.BalloonLogger.LoggerFileLib.Excel
 			}
 
 			// Export flight events
-			string s5;
-			string s6;
+			string eventCoord1;
+			string eventCoord2;
 			FlightDetector fd = new FlightDetector();
 			List<FlightDetector.FlightEvent> eventList = fd.Run(track);
 			foreach (FlightDetector.FlightEvent evEvent in eventList)
@@ -212,9 +212,9 @@ namespace Zenvator.BalloonLogger.LoggerFileLib.Excel
 				sheetEvents.Cells[iEvents, 5].Style.NumberFormat = "0.00000";
 				sheetEvents.Cells[iEvents, 6].Value = evEvent.Position.Longitude;
 				sheetEvents.Cells[iEvents, 6].Style.NumberFormat = "0.00000";
-				evEvent.Position.ConvertCoordinate(cTrans, out s5, out s6);
-				sheetEvents.Cells[iEvents, 7].Value = s5;
-				sheetEvents.Cells[iEvents, 8].Value = s6;
+				evEvent.Position.ConvertCoordinate(cTrans, out eventCoord1, out eventCoord2);
+				sheetEvents.Cells[iEvents, 7].Value = eventCoord1;
+				sheetEvents.Cells[iEvents, 8].Value = eventCoord2;
 				// Altitude here uses the same QNH and per-logger correction as marks and
 				// declarations, so the three sheets can be compared.
 				sheetEvents.Cells[iEvents, 9].Value = evEvent.Position.GetAltitude(analyzeSettings.AltitudeMode, analyzeSettings.QNH, analyzeSettings.InstrError.GetInstrumentError(track.LoggerID));

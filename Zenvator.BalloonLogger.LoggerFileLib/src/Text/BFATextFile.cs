@@ -107,10 +107,10 @@ namespace Zenvator.BalloonLogger.LoggerFileLib.Text
 
                     // Takes the last 6 characters of Coord1 as the easting. This assumes Coord1 is
                     // a zone, then a space, then the easting.
-                    string splitCoordHalf = position.Coord1.Substring(position.Coord1.Length - 6);
-                    string splitCoordHalf2 = position.Coord2;
+                    string easting = position.Coord1.Substring(position.Coord1.Length - 6);
+                    string northing = position.Coord2;
 
-                    writer.Write(String.Format("{0},{1},{2},", zone, splitCoordHalf, splitCoordHalf2));
+                    writer.Write(String.Format("{0},{1},{2},", zone, easting, northing));
 
                     writer.Write(position.UTCTime.ToString("MM'/'dd'/'yyyy"));
                     writer.Write(",");
