@@ -62,7 +62,7 @@ namespace Zenvator.BalloonLogger.LoggerFileLib
 
 							// store: dividend by 10 for factor between temperature error and
 							// instrument error (which is ten times the temperature error)
-							this.iErr.Add(loggerid, decimal.Parse(code) / (decimal)10);
+							this.iErr.Add(loggerid, decimal.Parse(code) / 10);
 						}
 					}
 					catch (Exception)

@@ -128,10 +128,8 @@ namespace Zenvator.BalloonLogger.LoggerFileLib
 		/// </summary>
 		private void port_DataReceived(object sender, SerialDataReceivedEventArgs e)
 		{
-			string str = "";
-
 			// read port
-			str = port.ReadExisting();
+			string str = port.ReadExisting();
 
 			// parse data stream
 			bool finish = false;

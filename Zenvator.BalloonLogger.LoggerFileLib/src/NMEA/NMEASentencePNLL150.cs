@@ -22,7 +22,7 @@ namespace Zenvator.BalloonLogger.LoggerFileLib.NMEA
 
         case 2:
           // Only exactly "1" counts as ok. Anything else, including "01", is false.
-          this.ok = (data == "1") ? true : false;
+          this.ok = data == "1";
           break;
       }
     }

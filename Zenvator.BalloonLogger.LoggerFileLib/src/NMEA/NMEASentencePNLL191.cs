@@ -31,8 +31,7 @@ namespace Zenvator.BalloonLogger.LoggerFileLib.NMEA
                     if (length < 0 || data.Length < (long)length * 2)
                         throw new FormatException("Memory dump does not match its declared length");
                     dump = new byte[length];
-                    int i;
-                    for (i = 0; i < dump.Length; i++)
+                    for (int i = 0; i < dump.Length; i++)
                     {
                         dump[i] = Byte.Parse(data.Substring(i * 2, 2), NumberStyles.HexNumber);
                     }
